@@ -275,8 +275,8 @@ namespace MissionEditor
                 }
                 FileName = Path.GetFullPath(dlg.FileName);
             }
-            // Saving does not clear IsModified, so the save command stays enabled afterwards.
             File.WriteAllText(FileName, SourceCode, Encoding.Default);
+            IsModified = false;
             StrStatus = Tr.Get("Save") + " " + Tr.Get("Success");
         }
 
@@ -300,6 +300,7 @@ namespace MissionEditor
             }
             FileName = Path.GetFullPath(dlg.FileName);
             File.WriteAllText(FileName, SourceCode, Encoding.Default);
+            IsModified = false;
             StrStatus = Tr.Get("SaveAs") + " " + Tr.Get("Success");
         }
 
