@@ -71,6 +71,21 @@ namespace Stylet
         /// </summary>
         void ShowWindow(object viewModel);
     }
+
+    /// <summary>
+    /// Finds a view model's view by name (XxxViewModel to XxxView) and shows it.
+    /// </summary>
+    public class WindowManager : IWindowManager
+    {
+        public void ShowWindow(object viewModel)
+        {
+            Type modelType = viewModel.GetType();
+            Type viewType = modelType.Assembly.GetType(modelType.FullName.Replace("ViewModel", "View"), true);
+            Window view = (Window)Activator.CreateInstance(viewType);
+            view.DataContext = viewModel;
+            view.Show();
+        }
+    }
 }
 
 namespace Stylet.Xaml
@@ -162,5 +177,42 @@ namespace StyletIoC
     public interface IContainer
     {
         T Get<T>();
+
+        object Get(Type type);
+    }
+
+    /// <summary>
+    /// Builds each class through its widest public constructor from what it holds, and keeps one
+    /// instance per type; it holds itself as IContainer.
+    /// </summary>
+    public class Container : IContainer
+    {
+        private readonly Dictionary<Type, object> _instances = new Dictionary<Type, object>();
+
+        public Container()
+        {
+            Add<IContainer>(this);
+        }
+
+        /// <summary>
+        /// Holds the instance to hand out for T.
+        /// </summary>
+        public void Add<T>(T instance)
+        {
+            _instances[typeof(T)] = instance;
+        }
+
+        public T Get<T>() => (T)Get(typeof(T));
+
+        public object Get(Type type)
+        {
+            if (!_instances.TryGetValue(type, out object instance))
+            {
+                ConstructorInfo constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
+                instance = constructor.Invoke(constructor.GetParameters().Select(p => Get(p.ParameterType)).ToArray());
+                _instances[type] = instance;
+            }
+            return instance;
+        }
     }
 }
