@@ -96,8 +96,7 @@ namespace HostShare.UAV
                     notify.Error(Tr.Get("Upload") + " " + Tr.Get("Cancel"));
                     return;
                 }
-                await Task.Delay(StepDelayMs);
-                notify.StepInfo(Tr.Get("Upload") + " " + (i + 1) + "/" + lines.Length, (i + 1) * 100 / lines.Length);
+                await SendStep("Upload", i + 1, lines.Length, notify);
             }
             CurrUAV.Mission = text;
             notify.Complete(Tr.Get("Upload") + " " + Tr.Get("Success"));
@@ -116,11 +115,19 @@ namespace HostShare.UAV
             string[] lines = CurrUAV.Mission.Split('\n');
             for (int i = 0; i < lines.Length; i++)
             {
-                await Task.Delay(StepDelayMs);
-                notify.StepInfo(Tr.Get("Download") + " " + (i + 1) + "/" + lines.Length, (i + 1) * 100 / lines.Length);
+                await SendStep("Download", i + 1, lines.Length, notify);
             }
             notify.Complete(Tr.Get("Download") + " " + Tr.Get("Success"));
             return true;
+        }
+
+        /// <summary>
+        /// Sends one line after the link's delay and reports how many of the total are done.
+        /// </summary>
+        private static async Task SendStep(string action, int done, int total, IMonNotify notify)
+        {
+            await Task.Delay(StepDelayMs);
+            notify.StepInfo(Tr.Get(action) + " " + done + "/" + total, done * 100 / total);
         }
     }
 }
