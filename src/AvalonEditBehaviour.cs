@@ -95,9 +95,8 @@ namespace MissionEditor
                 // Replacing the whole document text moves the caret, so the old offset is kept and
                 // put back afterwards.
                 var caretOffset = textEditor.CaretOffset;
-                // A null new value throws here and falls to the catch, which leaves the caret at
-                // the start.
-                textEditor.Document.Text = dependencyPropertyChangedEventArgs.NewValue.ToString();
+                // A null new value empties the editor.
+                textEditor.Document.Text = dependencyPropertyChangedEventArgs.NewValue?.ToString() ?? string.Empty;
                 textEditor.CaretOffset = caretOffset;
             }
             catch

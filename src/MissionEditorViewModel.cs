@@ -429,14 +429,24 @@ namespace MissionEditor
             }
             // Busy turns off every command until the upload and its short pause are over.
             IsBuzy = true;
-            await File.WriteAllTextAsync(FileName, SourceCode, Encoding.Default);
-            var admin = _container.Get<UAVAdmin>();
-            StrOutMsg = string.Empty;
-            await admin.WriteMission(FileName, 1, this);
-            // The one-second pause keeps the final status and percentage on view before the
-            // commands are turned back on.
-            await Task.Delay(1000);
-            IsBuzy = false;
+            try
+            {
+                await File.WriteAllTextAsync(FileName, SourceCode, Encoding.Default);
+                var admin = _container.Get<UAVAdmin>();
+                StrOutMsg = string.Empty;
+                await admin.WriteMission(FileName, 1, this);
+                // The one-second pause keeps the final status and percentage on view before the
+                // commands are turned back on.
+                await Task.Delay(1000);
+            }
+            catch (Exception exp)
+            {
+                Error(exp.Message);
+            }
+            finally
+            {
+                IsBuzy = false;
+            }
         }
 
         /// <summary>
