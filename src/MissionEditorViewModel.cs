@@ -347,7 +347,7 @@ namespace MissionEditor
             foreach (var item in items)
             {
                 var row = FlyCmdData.NewRow();
-                row[0] = cmp.TokenAdmin.Get((int) item.Id).KeyName;
+                row[0] = cmp.TokenAdmin.Get(item.Id).KeyName;
                 row[1] = item.Id;
                 row[2] = item.P1;
                 row[3] = item.P2;
